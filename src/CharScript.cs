@@ -471,7 +471,7 @@ public class CharScript : MonoBehaviour
     {
         if (col.tag == "OrderItem" && charState == State.WAIT_ORDER)
         {
-            if (col.GetComponent<OrderItemScript>().itemState == OrderItemScript.State.NORMAL)
+            if (col.GetComponent<OrderItemScript>().itemState == OrderItemScript.State.MAKING)
             {
                 bowlHighlight.SetActive(true);
                 m_orderItem = col.gameObject;
