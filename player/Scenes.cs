@@ -127,34 +127,36 @@ public static class Scenes
     static void LevelScene()
     {
         GameObject root = Obj("LevelMenu");
-        LevelMenuController lm = root.AddComponent<LevelMenuController>();
         AddFade(root);
-        lm.chStarText = Txt("ChapterStars1", root);
-        lm.totalStarText = Txt("TotalStars", root);
-        lm.pins = new[] { Art("Pin1"), Art("Pin2"), Art("Pin3") };
-        Btn("BackChapter", root, lm, "OnClickBackChapter");
-
-        lm.chapters = new GameObject[3];
+        Text chapterOneStars = Txt("ChapterStars1", root);
+        GameObject[] chapters = new GameObject[3];
         for (int ch = 1; ch <= 3; ch++)
         {
-            GameObject c = Obj("Chapter" + ch, root);
-            Image image = c.AddComponent<Image>();
-            Button button = c.AddComponent<Button>();
+            GameObject c = chapters[ch - 1] = Obj("Chapter" + ch, root);
+            c.AddComponent<Image>();
+            c.AddComponent<Button>();
             ChapterScript cs = c.AddComponent<ChapterScript>();
             cs.chID = ch;
             cs.chapterImage = Img("ChapterImage" + ch, c, Art("Chapter" + ch));
-            cs.starText = ch == 1 ? lm.chStarText : Txt("ChapterStars" + ch, c);
+            cs.starText = ch == 1 ? chapterOneStars : Txt("ChapterStars" + ch, c);
             cs.lockImage = Obj("Lock" + ch, c, active: ch > 1).AddComponent<SkeletonGraphic>();
-            if (ch == 1)
-            {
-                Wire(button, lm, "OnClickChapterOne");
-                continue;
-            }
+        }
+
+        // Added after the chapters, so their Start runs first: the controller reads what it set.
+        LevelMenuController lm = root.AddComponent<LevelMenuController>();
+        lm.chapters = chapters;
+        lm.chStarText = chapterOneStars;
+        lm.totalStarText = Txt("TotalStars", root);
+        lm.pins = new[] { Art("Pin1"), Art("Pin2"), Art("Pin3") };
+        Btn("BackChapter", root, lm, "OnClickBackChapter");
+        Wire(chapters[0].GetComponent<Button>(), lm, "OnClickChapterOne");
+        foreach (ChapterScript cs in chapters.Skip(1).Select(c => c.GetComponent<ChapterScript>()))
+        {
             // A locked chapter is dimmed and its button off; its lock takes the click instead.
             cs.chapterImage.color = Dim;
-            image.color = Dim;
-            button.interactable = false;
-            Wire(button, lm, "OnClickChapter", cs);
+            cs.GetComponent<Image>().color = Dim;
+            cs.GetComponent<Button>().interactable = false;
+            Wire(cs.GetComponent<Button>(), lm, "OnClickChapter", cs);
             Wire(cs.lockImage.gameObject.AddComponent<Button>(), lm, "OnClickChapter", cs);
         }
 

@@ -29,7 +29,8 @@ public abstract class PlayTest : IDisposable
 
     protected static T Get<T>(string name) => GameObject.Find(name).GetComponent<T>();
 
-    protected static bool Shown(string name) => Play("show").Split('\n').Any(l => l.Split(':')[0].EndsWith("/" + name) || l.StartsWith(name));
+    /// <summary>Whether the player's show lists an object of that name.</summary>
+    protected static bool Shown(string name) => Play("show").Split('\n').Any(l => l.Split(':')[0].Split('/').Last() == name);
 
     /// <summary>Starts at the main menu, as the player does, then loads the scene as the game would.</summary>
     protected static void Enter(string scene)
