@@ -14,7 +14,7 @@ public abstract class PlayTest : IDisposable
     {
         Engine.Reset();
         PlayerPrefs.path = null;
-        UnityEngine.Random.InitState(3);
+        UnityEngine.Random.InitState(2);
     }
 
     public void Dispose() => Assert.Empty(Engine.errors);
