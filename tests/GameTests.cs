@@ -98,6 +98,7 @@ public class GameTests : PlayTest
         Play("wait 1.1");
         Assert.Equal(paid / 190f, Fill("MoneyBar"), 3);
         Assert.Equal(Color.white, Get<Image>("MoneyStar1").color);
+        Until(() => GameObject.Find("MoneyReward(Clone)") == null, 5);
         Until(() => guest == null);
 
         CharScript next = Seated();

@@ -31,6 +31,7 @@ public class LevelSceneTests : PlayTest
         Assert.False(PlayerPrefs.HasKey("CUR_LEVEL"));
         Play("click BackLevel", "wait 0.6");
         Assert.Equal(0, content.childCount);
+        Assert.False(Shown("BackLevel"));
         Play("click BackChapter", "wait 1");
         Assert.NotNull(GameObject.Find("MainMenu"));
     }
@@ -83,6 +84,7 @@ public class LevelSceneTests : PlayTest
         Play("wait 0.1");
         Assert.True(Get<ChapterScript>("Chapter2").isUnlock && Get<ChapterScript>("Chapter3").isUnlock);
         Assert.False(Shown("Lock2") || Shown("Lock3"));
+        Assert.Null(Get<ChapterScript>("Chapter3").lockImage.AnimationState.GetCurrent(0));
     }
 
     [Fact]
