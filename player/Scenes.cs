@@ -190,8 +190,8 @@ public static class Scenes
         "PelKyaw", "BuuteeKyaw", "MdyPelKyaw", "OhEgg", "PelTway", "EkyarKway", "OhnMilkPicture", "CoffeePicture"
     };
 
-    public static readonly string[] Paying = { "Teacher", "Student", "Farmer", "Monk", "Doctor", "Driver" };
-    public static readonly string[] Families = { "Family", "Couple" };
+    static readonly string[] Paying = { "Teacher", "Student", "Farmer", "Monk", "Doctor", "Driver" };
+    static readonly string[] Families = { "Family", "Couple" };
 
     static void Game(bool isTest)
     {
