@@ -29,9 +29,9 @@ public static class Scenes
         }
     }
 
-    static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0, bool active = true)
+    static GameObject Obj(string name, GameObject parent = null, float x = 0, float y = 0, bool active = true, bool ui = false)
     {
-        GameObject go = new GameObject(name);
+        GameObject go = ui ? new GameObject(name, typeof(RectTransform)) : new GameObject(name);
         go.transform.SetParent(parent?.transform, false);
         go.transform.localPosition = new Vector3(x, y);
         go.SetActive(active);
@@ -166,8 +166,7 @@ public static class Scenes
 
         lm.levelBG = Obj("LevelBG", root);
         lm.levelPanel = Panel("LevelPanel", root);
-        lm.contentObject = new GameObject("Content", typeof(RectTransform));
-        lm.contentObject.transform.SetParent(lm.levelPanel.transform, false);
+        lm.contentObject = Obj("Content", lm.levelPanel.gameObject, ui: true);
         Btn("BackLevel", lm.levelPanel.gameObject, lm, "OnClickBackLevel");
 
         GameObject level = Obj("Level", Obj("Prefabs", active: false));
@@ -196,7 +195,7 @@ public static class Scenes
     static void Game(bool isTest)
     {
         GameObject prefabs = Obj("Prefabs", active: false);
-        GameObject canvas = new GameObject("MainCanvas", typeof(RectTransform));
+        GameObject canvas = Obj("MainCanvas", ui: true);
 
         GameObject managers = Obj("GameManager");
         GameManager gm = managers.AddComponent<GameManager>();
@@ -389,8 +388,7 @@ public static class Scenes
 
     static GameObject Reward(string name, bool isHeart, GameObject prefabs)
     {
-        GameObject r = new GameObject(name, typeof(RectTransform));
-        r.transform.SetParent(prefabs.transform, false);
+        GameObject r = Obj(name, prefabs, ui: true);
         r.AddComponent<AudioSource>();
         MoveItems m = r.AddComponent<MoveItems>();
         m.isHeart = isHeart;
