@@ -44,6 +44,13 @@ public class GameTests : PlayTest
         foreach (int id in ids) Play("drag " + Scenes.Foods[id] + " Counter");
     }
 
+    /// <summary>Takes the guest's order, cooks it on a white plate and hands the bowl over.</summary>
+    static void Serve(CharScript guest)
+    {
+        Cook(new[] { 0 }.Concat(Ordered(guest)).ToArray());
+        Play("drag 0,-3.5 " + guest.name);
+    }
+
     static string Paid() => GameObject.Find("MoneyReward(Clone)").GetComponent<MoveItems>().valueText.text;
 
     static float Fill(string bar) => Get<Image>(bar).fillAmount;
@@ -117,8 +124,7 @@ public class GameTests : PlayTest
         Play("click Start");
         CharScript guest = Seated();
         Assert.Equal("NoMoney", guest.tag);
-        Cook(new[] { 0 }.Concat(Ordered(guest)).ToArray());
-        Play("drag 0,-3.5 " + guest.name);
+        Serve(guest);
         Until(() => GameObject.Find("HeartReward(Clone)") != null, 6);
         Assert.Equal("+ 1", GameObject.Find("HeartReward(Clone)").GetComponent<MoveItems>().valueText.text);
         Play("wait 1.1");
@@ -153,8 +159,7 @@ public class GameTests : PlayTest
         Level(1, 1);
         Play("click Start");
         CharScript guest = Seated();
-        Cook(new[] { 0 }.Concat(Ordered(guest)).ToArray());
-        Play("drag 0,-3.5 " + guest.name);
+        Serve(guest);
         Until(() => guest == null);
         TableScript table = Get<TableScript>("Table2");
         Until(() => table.customer != null && table.customer.GetComponent<CharScript>().charState == CharScript.State.WAIT_FOR_CLICK);
@@ -184,8 +189,7 @@ public class GameTests : PlayTest
         Play("click Comic", "wait 0.5", "click Start", "click UnlockOk");
 
         CharScript guest = Seated();
-        Cook(new[] { 0 }.Concat(Ordered(guest)).ToArray());
-        Play("drag 0,-3.5 " + guest.name);
+        Serve(guest);
         Until(() => guest.menuCoffee.activeSelf, 8);
         Play("drag " + guest.transform.position.x + ",-1 Bin");
         Play("click CoffeeMenu", "click Cup1", "wait 2");
@@ -222,8 +226,8 @@ public class GameTests : PlayTest
         Level(1, 1);
         Play("click Start");
         CharScript guest = Seated();
-        Cook(new[] { 0 }.Concat(Ordered(guest)).ToArray());
-        Play("drag 0,-3.5 " + guest.name, "wait 20");
+        Serve(guest);
+        Play("wait 20");
         Assert.InRange(Fill("TimerBar"), 0.45f, 0.6f);
         Until(() => Shown("CloseSign"));
         CharScript[] left = Guests();
