@@ -105,12 +105,10 @@ public class CharScript : MonoBehaviour
             hearts[1].SetActive(false);
         }
         
-        // Once counter reaches zero this block runs every frame, so heartCount keeps falling each
-        // frame until the guest leaves.
         if (counter <= 0)
         {
             hearts[0].SetActive(false);
-            heartCount--;
+            heartCount = 0;
             menuCoffee.SetActive(false);
             menuFood.SetActive(false);
             angryImage.SetActive(true);

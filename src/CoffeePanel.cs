@@ -64,9 +64,7 @@ public class CoffeePanel : MonoBehaviour
     {
         if (m_isMakeCoffee)
         {
-            // Uses fixedDeltaTime instead of deltaTime, so brewing speed follows frame rate rather
-            // than real time.
-            m_curCoffeeMakeTime += Time.fixedDeltaTime;
+            m_curCoffeeMakeTime += Time.deltaTime;
             // fillAmount runs from 0 to 1; with coffeeTimes 4 after 2 seconds the cup is half
             // full.
             coffeeCups[m_curCupID].GetComponent<Image>().fillAmount = m_curCoffeeMakeTime / coffeeTimes[m_curCupID];

@@ -39,8 +39,8 @@ public class CoffeeScript : MonoBehaviour
 
         if (Input.GetMouseButtonUp(0) && m_isClick)
         {
-            // Any release that CharScript does not accept sends the cup back and restores it on
-            // the desk.
+            // Any release that CharScript does not accept sends the cup back; a full one is
+            // restored on the desk.
             PutItem(false, m_startPos);
         }
     }
@@ -81,11 +81,11 @@ public class CoffeeScript : MonoBehaviour
         else
         {
             transform.position = m_startPos;
-            CoffeePanel.instance.RestoreCoffee(coffeeID);
-            // Only a full cup is destroyed on a bad drop; an empty one stays at its start
-            // position.
+            // Only a full cup is destroyed on a bad drop, and goes back to the desk; an empty one
+            // stays at its start position.
             if (!isEmpty)
             {
+                CoffeePanel.instance.RestoreCoffee(coffeeID);
                 Destroy(gameObject);
             }
         }

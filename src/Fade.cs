@@ -22,8 +22,6 @@ public class Fade : MonoBehaviour
 
     void OnGUI()
     {
-        // At fadeSpeed 0.8 a full fade takes 1.25 s, yet BeginFade returns 0.8, so callers that
-        // wait on it load before the fade ends.
         alpha += fadeDirection * fadeSpeed * Time.deltaTime;
         alpha = Mathf.Clamp01(alpha);
         GUI.depth = drawDepth;
@@ -34,9 +32,7 @@ public class Fade : MonoBehaviour
     public float BeginFade(int dir)
     {
         fadeDirection = dir;
-        // Returns fadeSpeed itself, which callers use as the wait in seconds, not the fade
-        // duration.
-        return (fadeSpeed);
+        return (1 / fadeSpeed);
     }
 
     void OnLevelWasLoaded()

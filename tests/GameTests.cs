@@ -134,6 +134,22 @@ public class GameTests : PlayTest
     }
 
     [Fact]
+    public void AFamilyServedAfterItsPatienceRanOutPaysNoHeart()
+    {
+        UnityEngine.Random.InitState(1);
+        Level(1, 1);
+        Play("click Start");
+        CharScript guest = Seated();
+        Cook(new[] { 0 }.Concat(Ordered(guest)).ToArray());
+        Until(() => guest.counter < -0.5f);
+        Play("drag 0,-3.5 " + guest.name);
+        Until(() => GameObject.Find("HeartReward(Clone)") != null, 6);
+        Assert.Equal("+ 0", GameObject.Find("HeartReward(Clone)").GetComponent<MoveItems>().valueText.text);
+        Play("wait 1.1");
+        Assert.Equal(0, Fill("HeartBar"));
+    }
+
+    [Fact]
     public void AnUnservedGuestLosesHeartsThenLeavesAngryWithoutPaying()
     {
         Level(1, 1);
@@ -191,10 +207,13 @@ public class GameTests : PlayTest
         CharScript guest = Seated();
         Serve(guest);
         Until(() => guest.menuCoffee.activeSelf, 8);
-        Play("drag " + guest.transform.position.x + ",-1 Bin");
+        string table = guest.transform.position.x + ",-1 ";
+        Play("drag " + table + "Bin");
         Play("click CoffeeMenu", "click Cup1", "wait 2");
         Assert.Equal(0.5f, Fill("Cup1"), 1);
-        Play("wait 2.1");
+        Play("click Pause", "wait 2");
+        Assert.Equal(0.5f, Fill("Cup1"), 1);
+        Play("click Continue", "wait 2.1");
         Assert.True(Shown("CoffeeOnDesk"));
         Play("click Cup1", "wait 1");
         Assert.Equal(0, Fill("Cup1"));
@@ -203,6 +222,8 @@ public class GameTests : PlayTest
         Assert.Equal(CharScript.State.EAT, guest.charState);
         Until(() => GameObject.Find("MoneyReward(Clone)") != null, 6);
         Assert.Equal("+ " + (70 + (int)patience), Paid());
+        Play("drag " + table + "Bin");
+        Assert.False(Shown("CoffeeOnDesk"));
 
         Play("click CoffeeMenu", "click Cup1", "wait 4.1", "click CloseCoffee", "click CoffeeOnDesk", "drag 4,-2 Bin");
         Assert.Equal("-20", Engine.objects.Last(o => o.name == "MoneyReward(Clone)").GetComponent<MoveItems>().valueText.text);
@@ -239,7 +260,7 @@ public class GameTests : PlayTest
         Assert.Contains(Engine.objects, o => o.name == "Confetti(Clone)");
         Assert.Equal(3, PlayerPrefs.GetInt("LEVEL1-1"));
         Assert.Equal(2, PlayerPrefs.GetInt("CHAPTER-1"));
-        Play("click Next", "wait 1");
+        Play("click Next", "wait 1.3");
         Assert.NotNull(GameObject.Find("LevelMenu"));
         Assert.Equal("Game", PlayerPrefs.GetString("PREVIOUS_SCENE"));
     }
@@ -267,10 +288,10 @@ public class GameTests : PlayTest
         Assert.Equal(1, Time.timeScale);
         Assert.False(Shown("Continue"));
         GameManager first = GameManager.instance;
-        Play("click Pause", "click Restart", "wait 1");
+        Play("click Pause", "click Restart", "wait 1.3");
         Assert.NotSame(first, GameManager.instance);
         Assert.Equal(1, Time.timeScale);
-        Play("click Pause", "click LevelMenu", "wait 1");
+        Play("click Pause", "click LevelMenu", "wait 1.3");
         Assert.NotNull(GameObject.Find("LevelMenu"));
         Assert.Equal("GG", PlayerPrefs.GetString("PREVIOUS_SCENE"));
     }
@@ -341,7 +362,7 @@ public class GameTests : PlayTest
         PlayerPrefs.SetInt("CUR_CHAPTER", 3);
         PlayerPrefs.SetInt("CUR_LEVEL", 10);
         SceneManager.LoadScene("Game");
-        Play("wait 0.1", "key Alpha3", "wait 1", "click Next", "wait 1");
+        Play("wait 0.1", "key Alpha3", "wait 1", "click Next", "wait 1.3");
         Assert.NotNull(GameObject.Find("Ending"));
     }
 

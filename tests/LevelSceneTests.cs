@@ -19,7 +19,7 @@ public class LevelSceneTests : PlayTest
         PlayerPrefs.SetInt("LEVEL1-1", 3);
         PlayerPrefs.SetInt("LEVEL1-2", 1);
         Player.Start();
-        Play("click Play", "wait 1", "click Chapter1");
+        Play("click Play", "wait 1.3", "click Chapter1");
         Transform content = LevelMenuController.instance.contentObject.transform;
         Assert.Equal(Enumerable.Range(1, 15).Select(i => "1 - " + i), Enumerable.Range(0, 15).Select(i => content.GetChild(i).GetComponent<LevelScript>().levelNumText.text));
         Assert.Equal(new[] { 3, 1, 0 }, new[] { "Level1-1", "Level1-2", "Level1-3" }.Select(n => Get<LevelScript>(n).stars.Count(s => s.activeSelf)));
@@ -32,7 +32,7 @@ public class LevelSceneTests : PlayTest
         Play("click BackLevel", "wait 0.6");
         Assert.Equal(0, content.childCount);
         Assert.False(Shown("BackLevel"));
-        Play("click BackChapter", "wait 1");
+        Play("click BackChapter", "wait 1.3");
         Assert.NotNull(GameObject.Find("MainMenu"));
     }
 
@@ -41,7 +41,7 @@ public class LevelSceneTests : PlayTest
     {
         Stars(1, 2, 3);
         Player.Start();
-        Play("click Play", "wait 1", "click Chapter2");
+        Play("click Play", "wait 1.3", "click Chapter2");
         Assert.False(Shown("RequireBox"));
         Play("click Lock2");
         Assert.Equal("Require 29", Get<Text>("RequireText").text);
@@ -97,7 +97,7 @@ public class LevelSceneTests : PlayTest
         Enter("Game");
         AudioSource music = MusicPlayer.instance.GetComponent<AudioSource>();
         Assert.Equal("GameMusic", music.clip.name);
-        Play("key Alpha1", "wait 2", "click Next", "wait 1");
+        Play("key Alpha1", "wait 2", "click Next", "wait 1.3");
         Assert.True(Shown("Level1-9") && Shown("Level1-10"));
         Assert.True(Get<Button>("Level1-10").interactable);
         Assert.Equal(0.1f, LevelMenuController.instance.levelPanel.m_MoveIn.Time);
@@ -110,11 +110,11 @@ public class LevelSceneTests : PlayTest
     public void AReachedLevelStartsTheGameAfterTheFade()
     {
         Player.Start();
-        Play("click Play", "wait 1", "click Chapter1", "click Level1-1", "wait 0.7");
+        Play("click Play", "wait 1.3", "click Chapter1", "click Level1-1", "wait 1.2");
         Assert.Equal(1, PlayerPrefs.GetInt("CUR_CHAPTER"));
         Assert.Equal(1, PlayerPrefs.GetInt("CUR_LEVEL"));
         Assert.Null(GameObject.Find("GameManager"));
-        Play("wait 0.2");
+        Play("wait 0.1");
         Assert.NotNull(GameObject.Find("GameManager"));
     }
 }

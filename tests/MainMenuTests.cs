@@ -55,10 +55,10 @@ public class MainMenuTests : PlayTest
     public void PlayLoadsTheLevelSceneAfterTheFade()
     {
         Player.Start();
-        Play("click Play", "wait 0.7");
+        Play("click Play", "wait 1.2");
         Assert.Equal("MainMenu", PlayerPrefs.GetString("PREVIOUS_SCENE"));
         Assert.Null(GameObject.Find("LevelMenu"));
-        Play("wait 0.2");
+        Play("wait 0.1");
         Assert.NotNull(GameObject.Find("LevelMenu"));
     }
 
@@ -85,7 +85,7 @@ public class MainMenuTests : PlayTest
     {
         Player.Start();
         MusicPlayer first = MusicPlayer.instance;
-        Play("click Play", "wait 1", "click BackChapter", "wait 1");
+        Play("click Play", "wait 1.3", "click BackChapter", "wait 1.3");
         Assert.NotNull(GameObject.Find("MainMenu"));
         Assert.Same(first, MusicPlayer.instance);
         Assert.Single(Engine.objects, o => o.name == "MusicPlayer");
@@ -108,7 +108,7 @@ public class MainMenuTests : PlayTest
         Assert.True(ending.isPlaying);
         Play("wait 2");
         Assert.False(Shown("TapToContinue"));
-        Play("click Home", "wait 1");
+        Play("click Home", "wait 1.3");
         Assert.NotNull(GameObject.Find("MainMenu"));
     }
 }
