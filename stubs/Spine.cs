@@ -38,6 +38,9 @@ namespace Spine
 
         public TrackEntry GetCurrent(int trackIndex) => Track(trackIndex).Count > 0 ? Track(trackIndex)[0] : null;
 
+        /// <summary>What the track plays, then what is queued after it.</summary>
+        public IReadOnlyList<TrackEntry> Queue(int trackIndex) => Track(trackIndex);
+
         public void Update(float delta)
         {
             foreach (List<TrackEntry> track in tracks.Values)

@@ -163,7 +163,11 @@ namespace UnityEngine
     public class Texture : Object { }
     public class Texture2D : Texture { }
     public class Sprite : Object { }
-    public class AudioClip : Object { }
+    public class AudioClip : Object
+    {
+        /// <summary>Seconds.</summary>
+        public float length;
+    }
 
     public class Renderer : Component
     {
@@ -197,9 +201,20 @@ namespace UnityEngine
     public class AudioSource : Behaviour
     {
         public AudioClip clip;
-        public bool isPlaying { get; private set; }
-        public void Play() => isPlaying = true;
-        public void Pause() => isPlaying = false;
+        public bool loop;
+        bool playing;
+        long started;
+
+        /// <summary>Sound runs in frames whatever timeScale is; a clip that does not loop ends after its length.</summary>
+        public bool isPlaying => playing && clip != null && (loop || (Engine.frame - started) * Engine.Step < clip.length);
+
+        public void Play()
+        {
+            playing = true;
+            started = Engine.frame;
+        }
+
+        public void Pause() => playing = false;
     }
 
     public class Animator : Behaviour
