@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
+using Spine.Unity;
 
 /// <summary>
 /// Does the engine's part: loads MainMenu, then takes a player's input as typed commands, one a line.
@@ -132,6 +133,16 @@ public static class Player
         Button button = g.GetComponent<Button>();
         if (button != null) parts.Add(button.interactable ? "button" : "button, not interactable");
         if (g.GetComponent<Collider2D>() != null) parts.Add("at " + g.transform.position);
+        AudioSource audio = g.GetComponent<AudioSource>();
+        if (audio != null && audio.isPlaying) parts.Add("playing " + audio.clip.name);
+        SkeletonGraphic skeleton = g.GetComponent<SkeletonGraphic>();
+        if (skeleton != null && skeleton.AnimationState.Queue(0).Count > 0) parts.Add("animation " + string.Join(", then ", skeleton.AnimationState.Queue(0).Select(e => e.Name)));
+        SkeletonAnimation spine = g.GetComponent<SkeletonAnimation>();
+        if (spine != null) parts.Add("animation " + spine.AnimationName);
+        Animator animator = g.GetComponent<Animator>();
+        if (animator != null && animator.playing != null) parts.Add("animator " + animator.playing);
+        Animation animation = g.GetComponent<Animation>();
+        if (animation != null && animation.isPlaying) parts.Add("animation playing");
         return parts.Count == 0 ? "" : ": " + string.Join(", ", parts);
     }
 }

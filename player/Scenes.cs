@@ -40,7 +40,15 @@ public static class Scenes
 
     static Sprite Art(string name) => new Sprite { name = name };
 
-    static AudioClip Sound(string name) => new AudioClip { name = name };
+    /// <summary>A sound effect lasts a second; music, two minutes.</summary>
+    static AudioClip Sound(string name, float length = 1) => new AudioClip { name = name, length = length };
+
+    static AudioSource Sounds(GameObject go, string clip)
+    {
+        AudioSource source = go.AddComponent<AudioSource>();
+        source.clip = Sound(clip);
+        return source;
+    }
 
     static Text Txt(string name, GameObject parent, string text = "")
     {
@@ -87,15 +95,15 @@ public static class Scenes
     static void MainMenu()
     {
         GameObject music = Obj("MusicPlayer");
-        music.AddComponent<AudioSource>();
+        music.AddComponent<AudioSource>().loop = true;
         MusicPlayer player = music.AddComponent<MusicPlayer>();
-        player.menuBgMusic = Sound("MenuMusic");
-        player.gameMusic = Sound("GameMusic");
+        player.menuBgMusic = Sound("MenuMusic", 120);
+        player.gameMusic = Sound("GameMusic", 120);
 
         GameObject menu = Obj("MainMenu");
         MainMenuManager m = menu.AddComponent<MainMenuManager>();
         AddFade(menu);
-        m.clickAudioSource = Obj("ClickSound", menu).AddComponent<AudioSource>();
+        m.clickAudioSource = Sounds(Obj("ClickSound", menu), "Click");
         Btn("Play", menu, m, "OnClickPlay");
         Btn("Info", menu, m, "OnClickInfo");
         Btn("Setting", menu, m, "OnClickSetting");
@@ -133,11 +141,12 @@ public static class Scenes
         for (int ch = 1; ch <= 3; ch++)
         {
             GameObject c = chapters[ch - 1] = Obj("Chapter" + ch, root);
-            c.AddComponent<Image>();
+            // The chapter's art is its own Image; chapterImage covers it while it is locked.
+            c.AddComponent<Image>().sprite = Art("Chapter" + ch);
             c.AddComponent<Button>();
             ChapterScript cs = c.AddComponent<ChapterScript>();
             cs.chID = ch;
-            cs.chapterImage = Img("ChapterImage" + ch, c, Art("Chapter" + ch));
+            cs.chapterImage = Img("ChapterImage" + ch, c, Art("LockedCover"), active: ch > 1);
             cs.starText = ch == 1 ? chapterOneStars : Txt("ChapterStars" + ch, c);
             cs.lockImage = Obj("Lock" + ch, c, active: ch > 1).AddComponent<SkeletonGraphic>();
         }
@@ -248,7 +257,7 @@ public static class Scenes
 
         GameObject bin = Obj("Bin", null, 8, -3.5f);
         Box(bin, 1.5f, 1.5f);
-        bin.AddComponent<AudioSource>();
+        Sounds(bin, "Trash");
         bin.AddComponent<RecycleScript>().recycleCover = Obj("BinCover", bin).transform;
 
         // Tables in a row at the spawn point's height, so a guest walks only along x.
@@ -268,7 +277,7 @@ public static class Scenes
         cup.emptyTea = Art("EmptyCup");
 
         GAui coffeeMenu = Panel("CoffeePanel", canvas);
-        coffeeMenu.gameObject.AddComponent<AudioSource>();
+        Sounds(coffeeMenu.gameObject, "Brewing");
         CoffeePanel cp = coffeeMenu.gameObject.AddComponent<CoffeePanel>();
         cp.coffeeOrderItem = coffee;
         cp.coffeeTimes = new float[] { 4, 5, 6, 7, 8 };
@@ -389,7 +398,7 @@ public static class Scenes
     static GameObject Reward(string name, bool isHeart, GameObject prefabs)
     {
         GameObject r = Obj(name, prefabs, ui: true);
-        r.AddComponent<AudioSource>();
+        Sounds(r, isHeart ? "HeartSound" : "CoinSound");
         MoveItems m = r.AddComponent<MoveItems>();
         m.isHeart = isHeart;
         m.valueText = Txt("Value", r);
