@@ -44,14 +44,26 @@ public class GameTests : PlayTest
         foreach (int id in ids) Play("drag " + Scenes.Foods[id] + " Counter");
     }
 
-    /// <summary>Takes the guest's order, cooks it on a white plate and hands the bowl over.</summary>
-    static void Serve(CharScript guest)
+    /// <summary>Takes the guest's order, cooks it on a white plate and hands the bowl over, once its patience is below the given.</summary>
+    static void Serve(CharScript guest, float patience = float.MaxValue)
     {
         Cook(new[] { 0 }.Concat(Ordered(guest)).ToArray());
+        Until(() => guest.counter < patience);
         Play("drag 0,-3.5 " + guest.name);
     }
 
-    static string Paid() => GameObject.Find("MoneyReward(Clone)").GetComponent<MoveItems>().valueText.text;
+    /// <summary>The first guest of level 1-1, with the seed that makes it a family.</summary>
+    static CharScript Family()
+    {
+        UnityEngine.Random.InitState(1);
+        Level(1, 1);
+        Play("click Start");
+        CharScript guest = Seated();
+        Assert.Equal("NoMoney", guest.tag);
+        return guest;
+    }
+
+    static string Paid(string reward = "MoneyReward") => GameObject.Find(reward + "(Clone)").GetComponent<MoveItems>().valueText.text;
 
     static float Fill(string bar) => Get<Image>(bar).fillAmount;
 
@@ -119,14 +131,9 @@ public class GameTests : PlayTest
     [Fact]
     public void AFamilyPaysAHeartInsteadOfMoney()
     {
-        UnityEngine.Random.InitState(1);
-        Level(1, 1);
-        Play("click Start");
-        CharScript guest = Seated();
-        Assert.Equal("NoMoney", guest.tag);
-        Serve(guest);
+        Serve(Family());
         Until(() => GameObject.Find("HeartReward(Clone)") != null, 6);
-        Assert.Equal("+ 1", GameObject.Find("HeartReward(Clone)").GetComponent<MoveItems>().valueText.text);
+        Assert.Equal("+ 1", Paid("HeartReward"));
         Play("wait 1.1");
         Assert.Equal(1, Fill("HeartBar"));
         Assert.Equal(0, Fill("MoneyBar"));
@@ -136,15 +143,9 @@ public class GameTests : PlayTest
     [Fact]
     public void AFamilyServedAfterItsPatienceRanOutPaysNoHeart()
     {
-        UnityEngine.Random.InitState(1);
-        Level(1, 1);
-        Play("click Start");
-        CharScript guest = Seated();
-        Cook(new[] { 0 }.Concat(Ordered(guest)).ToArray());
-        Until(() => guest.counter < -0.5f);
-        Play("drag 0,-3.5 " + guest.name);
+        Serve(Family(), -0.5f);
         Until(() => GameObject.Find("HeartReward(Clone)") != null, 6);
-        Assert.Equal("+ 0", GameObject.Find("HeartReward(Clone)").GetComponent<MoveItems>().valueText.text);
+        Assert.Equal("+ 0", Paid("HeartReward"));
         Play("wait 1.1");
         Assert.Equal(0, Fill("HeartBar"));
     }
