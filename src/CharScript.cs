@@ -113,8 +113,8 @@ public class CharScript : MonoBehaviour
             menuFood.SetActive(false);
             angryImage.SetActive(true);
             // The extra second below zero keeps the angry image visible before the guest walks out
-            // and frees the table.
-            if (counter < -1)
+            // and frees the table, once, while it still waits.
+            if (counter < -1 && (charState == State.WAIT_FOR_CLICK || charState == State.WAIT_ORDER))
             {
                 StartCoroutine(MoveRoutine(GameManager.instance.endPoint.transform.position, 2));
                 transform.DOShakePosition(2, new Vector3(0, 0.4f, 0), 4).SetEase(Ease.Linear);
@@ -311,9 +311,9 @@ public class CharScript : MonoBehaviour
             int kyawCount = Random.Range(1, aKyawList.Count);
             for (int f = 0; f < kyawCount; f++)
             {
-                // IDs 6 to Count plus 5 assume the active extras are the first ones after index 5;
-                // repeated picks are skipped, so fewer extras than kyawCount can be added.
-                int kyawID = Random.Range(6, aKyawList.Count + 6);
+                // An ID is the food index of an active extra; repeated picks are skipped, so fewer
+                // extras than kyawCount can be added.
+                int kyawID = System.Array.IndexOf(lvItems, aKyawList[Random.Range(0, aKyawList.Count)]);
                 bool isKyaw = false;
                 for (int i = 0; i < orderNum.Count; i++)
                 {

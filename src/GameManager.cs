@@ -320,15 +320,21 @@ public class GameManager : MonoBehaviour
 
         GameObject emptyChair = GetEmptyChair();
 
-        if (emptyChair != null)
+        // A wait that outlasts closing time seats no one.
+        if (emptyChair != null && !m_shopClose)
         {
             GameObject customer = null;
 
             int i = 0;
 
             // Range(0,100) gives 0 to 99, so a familyChance of 30 picks a family about 31% of the
-            // time. An empty paying pool makes Range return 0 and the index throws.
+            // time. An empty pool, its characters all seated, skips this turn.
             if (Random.Range(0, 100)  > familyChance) {
+                if (customerList.Count == 0) {
+                    StartCoroutine(SpawnCustomer());
+                    yield break;
+                }
+
                 i = Random.Range(0, customerList.Count);
                 customer = customerList[i];
                 // The prefab is taken out of its pool while its customer is seated and returned by
@@ -396,7 +402,7 @@ public class GameManager : MonoBehaviour
                 wonMoneyAmountText.text = m_curMoney.ToString();
                 wonHeartAmountText.text = m_curHeart.ToString();
 
-                if (m_curMoney > m_targetMoney * 0.55f)
+                if (m_curMoney >= m_targetMoney * 0.55f)
                 {
                     moneyDone.SetActive(true);
                 }
@@ -529,7 +535,7 @@ public class GameManager : MonoBehaviour
         {
             m_curLevelTime = m_levelTime;
             m_shopClose = true;
-            // m_showCloseSign makes the close sign and the empty-shop win happen only once;
+            // m_showCloseSign makes the close sign and the empty-shop result happen only once;
             // otherwise the last leaving customer triggers the result in AddExitChar.
             if (!m_showCloseSign)
             {
@@ -537,7 +543,13 @@ public class GameManager : MonoBehaviour
                 closeSign.MoveIn();
                 if (m_comingCustomers.Count == 0)
                 {
-                    StartCoroutine(DisplayWonStar());
+                    if (m_starCount > 0)
+                    {
+                        StartCoroutine(DisplayWonStar());
+                    } else
+                    {
+                        DisplayLosePanel();
+                    }
                 }
             }
         }
