@@ -31,11 +31,13 @@ public class GameTests : PlayTest
         return Guests().First(c => c.charState == CharScript.State.WAIT_FOR_CLICK);
     }
 
+    static int[] Order(CharScript guest) => Enumerable.Range(0, 12).Where(i => guest.orderImg[i].activeSelf).ToArray();
+
     static int[] Ordered(CharScript guest)
     {
         Play("tap " + guest.name, "wait 5.1");
         Assert.Equal(CharScript.State.WAIT_ORDER, guest.charState);
-        return Enumerable.Range(0, 12).Where(i => guest.orderImg[i].activeSelf).ToArray();
+        return Order(guest);
     }
 
     /// <summary>Drags the ingredients onto the counter, a white plate first.</summary>
@@ -165,6 +167,10 @@ public class GameTests : PlayTest
         Play("wait 20");
         Assert.True(guest.angryImage.activeSelf);
         Assert.False(guest.hearts[0].activeSelf);
+        // It walks out at the pace it came in: half the way in one of its two seconds.
+        Until(() => guest.counter < -1, 2);
+        Play("wait 1");
+        Assert.InRange(guest.transform.position.x, 6.5f, 7.5f);
         Until(() => guest == null, 10);
         Assert.Equal(0, Fill("MoneyBar"));
         Assert.Null(GameObject.Find("MoneyReward(Clone)"));
@@ -269,11 +275,35 @@ public class GameTests : PlayTest
     [Fact]
     public void ALevelWithNoStarEndsOnTheLosePanel()
     {
+        // One guest served late pays 62, short of a star; nobody sits down after closing time.
+        UnityEngine.Random.InitState(10);
         Level(1, 1);
         Play("click Start");
+        Serve(Seated(), 12);
+        Until(() => Shown("CloseSign"));
+        CharScript[] left = Guests();
+        Play("wait 3");
+        Assert.All(Guests(), g => Assert.Contains(g, left));
         Until(() => Shown("LosePanel"), 200);
         Assert.True(Shown("MoneyUnfinished") && Shown("HeartUnfinished"));
         Assert.False(PlayerPrefs.HasKey("LEVEL1-1"));
+
+        // The last two guests, served together, leave the shop empty at closing time.
+        UnityEngine.Random.InitState(11);
+        Level(1, 15);
+        Play("click Start", "wait 115");
+        CharScript[] last = Guests();
+        foreach (CharScript guest in last) Play("tap " + guest.name);
+        Play("wait 5.1");
+        foreach (CharScript guest in last)
+        {
+            Cook(new[] { 0 }.Concat(Order(guest)).ToArray());
+            Play("drag 0,-3.5 " + guest.name);
+        }
+        Until(() => Shown("CloseSign"));
+        Assert.Empty(Guests());
+        Assert.True(Shown("LosePanel"));
+        Assert.False(Shown("WonPanel"));
     }
 
     [Fact]
@@ -359,6 +389,16 @@ public class GameTests : PlayTest
         Assert.False(Shown("WonStar3"));
         Assert.Equal(2, PlayerPrefs.GetInt("LEVEL1-3"));
         Assert.Equal(4, PlayerPrefs.GetInt("CHAPTER-1"));
+
+        // With thirty calls at once every paying guest can be seated; a call then waits for one.
+        PlayerPrefs.SetInt("CUR_CHAPTER", 3);
+        PlayerPrefs.SetInt("CUR_LEVEL", 2);
+        SceneManager.LoadScene("Game");
+        Play("wait 0.1", "click Start");
+        UnityEngine.Random.InitState(31);
+        for (int i = 0; i < 30; i++) Play("key Space");
+        Play("wait 80");
+        Assert.Empty(Engine.errors);
 
         PlayerPrefs.SetInt("CUR_CHAPTER", 3);
         PlayerPrefs.SetInt("CUR_LEVEL", 10);
