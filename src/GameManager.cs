@@ -328,7 +328,7 @@ public class GameManager : MonoBehaviour
             int i = 0;
 
             // Range(0,100) gives 0 to 99, so a familyChance of 30 picks a family about 31% of the
-            // time. An empty pool, its characters all seated, skips this turn.
+            // time. An empty paying pool, its characters all in the shop, skips this turn.
             if (Random.Range(0, 100)  > familyChance) {
                 if (customerList.Count == 0) {
                     StartCoroutine(SpawnCustomer());
