@@ -31,13 +31,12 @@ public class GameTests : PlayTest
         return Guests().First(c => c.charState == CharScript.State.WAIT_FOR_CLICK);
     }
 
-    static int[] Order(CharScript guest) => Enumerable.Range(0, 12).Where(i => guest.orderImg[i].activeSelf).ToArray();
-
+    /// <summary>Taps the guest for its order, unless it already waits for it.</summary>
     static int[] Ordered(CharScript guest)
     {
-        Play("tap " + guest.name, "wait 5.1");
+        if (guest.charState != CharScript.State.WAIT_ORDER) Play("tap " + guest.name, "wait 5.1");
         Assert.Equal(CharScript.State.WAIT_ORDER, guest.charState);
-        return Order(guest);
+        return Enumerable.Range(0, 12).Where(i => guest.orderImg[i].activeSelf).ToArray();
     }
 
     /// <summary>Drags the ingredients onto the counter, a white plate first.</summary>
@@ -295,11 +294,7 @@ public class GameTests : PlayTest
         CharScript[] last = Guests();
         foreach (CharScript guest in last) Play("tap " + guest.name);
         Play("wait 5.1");
-        foreach (CharScript guest in last)
-        {
-            Cook(new[] { 0 }.Concat(Order(guest)).ToArray());
-            Play("drag 0,-3.5 " + guest.name);
-        }
+        foreach (CharScript guest in last) Serve(guest);
         Until(() => Shown("CloseSign"));
         Assert.Empty(Guests());
         Assert.True(Shown("LosePanel"));
@@ -391,10 +386,8 @@ public class GameTests : PlayTest
         Assert.Equal(4, PlayerPrefs.GetInt("CHAPTER-1"));
 
         // With thirty calls at once every paying guest can be seated; a call then waits for one.
-        PlayerPrefs.SetInt("CUR_CHAPTER", 3);
-        PlayerPrefs.SetInt("CUR_LEVEL", 2);
-        SceneManager.LoadScene("Game");
-        Play("wait 0.1", "click Start");
+        Level(3, 2);
+        Play("click Start");
         UnityEngine.Random.InitState(31);
         for (int i = 0; i < 30; i++) Play("key Space");
         Play("wait 80");
