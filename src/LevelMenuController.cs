@@ -102,26 +102,21 @@ public class LevelMenuController : MonoBehaviour
                 if (!chapters[1].GetComponent<ChapterScript>().isUnlock)
                 {
                     chapters[1].GetComponent<ChapterScript>().DoUnlockAnimation();
-                    PlayerPrefs.SetInt("ISCH2UNLOCK", 1);
                 }
                 else
                 {
                     // Also unlocks here when the chapter's own Start already unlocked it.
                     chapters[1].GetComponent<ChapterScript>().DoUnlock();
-                    PlayerPrefs.SetInt("ISCH2UNLOCK", 1);
                 }
+                PlayerPrefs.SetInt("ISCH2UNLOCK", 1);
             }
             else if (overallStar >= starsToUnlockCh3 && !PlayerPrefs.HasKey("ISCH3UNLOCK"))
             {
                 if (!chapters[2].GetComponent<ChapterScript>().isUnlock)
                 {
                     chapters[2].GetComponent<ChapterScript>().DoUnlockAnimation();
-                    PlayerPrefs.SetInt("ISCH3UNLOCK", 1);
                 }
-                else
-                {
-                    PlayerPrefs.SetInt("ISCH3UNLOCK", 1);
-                }
+                PlayerPrefs.SetInt("ISCH3UNLOCK", 1);
             }
             else
             {
