@@ -136,7 +136,7 @@ public class LevelMenuController : MonoBehaviour
 
         // Scroll pivot from the last level: below 5 it is 0, above 12 it becomes 15, so level 9 of
         // chapter 1 gives 9/15 = 0.6.
-        float curPifox = 0;
+        float curPivotX = 0;
 
         int curLvl = PlayerPrefs.GetInt("CUR_LEVEL", 0);
         int curChapter = PlayerPrefs.GetInt("CUR_CHAPTER", 1);
@@ -146,25 +146,22 @@ public class LevelMenuController : MonoBehaviour
 
         if(curChapter == 1 || curChapter == 2)
         {
-            curPifox = curLvl / 15f;
+            curPivotX = curLvl / 15f;
         }
         else
         {
             // Chapter 3 has 10 levels, so 15 there gives a pivot of 1.5, outside the 0 to 1 range.
-            curPifox = curLvl / 10f;
+            curPivotX = curLvl / 10f;
         }
 
-        RectTransform rectT = contentObject.GetComponent<RectTransform>();
-        rectT.pivot = new Vector2(curPifox, 0.5f);
-
-        contentObject.GetComponent<RectTransform>().pivot = rectT.pivot;
+        contentObject.GetComponent<RectTransform>().pivot = new Vector2(curPivotX, 0.5f);
     }
 
     void GenerateLevel(int chNum)
     {
         // Levels up to the reached level stored in CHAPTER-n are unlocked; the default 1 keeps the
         // first one open.
-        int m_curLevel = PlayerPrefs.GetInt("CHAPTER-" + chNum, 1);
+        int reachedLevel = PlayerPrefs.GetInt("CHAPTER-" + chNum, 1);
         if (chNum == 1 || chNum == 2)
         {
             levelCount = 15;
@@ -185,7 +182,7 @@ public class LevelMenuController : MonoBehaviour
             m_levelList.Add(obj);
 
             // Levels past the reached one keep the prefab's locked look.
-            if (i <= m_curLevel)
+            if (i <= reachedLevel)
             {
                 if (PlayerPrefs.HasKey("LEVEL" + chNum + "-" + i))
                 {
@@ -207,30 +204,30 @@ public class LevelMenuController : MonoBehaviour
     #region Public Function
     public void OnClickChapter(ChapterScript chapterScript)
     {
-        int chName = chapterScript.chID;
+        int chNum = chapterScript.chID;
         
         if (chapterScript.isUnlock)
         {
-            if (!PlayerPrefs.HasKey("CHAPTER-" + chName))
+            if (!PlayerPrefs.HasKey("CHAPTER-" + chNum))
             {
                 // Seeds the reached level at 1 on first entry so level 1 is open.
-                PlayerPrefs.SetInt("CHAPTER-" + chName, 1);
+                PlayerPrefs.SetInt("CHAPTER-" + chNum, 1);
             }
 
-            GenerateLevel(chName);
+            GenerateLevel(chNum);
             levelPanel.m_MoveIn.Time = 2;
             levelPanel.MoveIn();
             levelBG.SetActive(true);
 
-            Debug.Log("You Click Chapter " + chName);
+            Debug.Log("You Click Chapter " + chNum);
 
         }
         else
         {
-            Debug.Log("You Click Chapter " + chName);
+            Debug.Log("You Click Chapter " + chNum);
             requireBox.MoveIn();
 
-            if (chName == 2)
+            if (chNum == 2)
             {
                 // Stars still needed; can be zero or negative if the unlock has not been shown
                 // yet.
