@@ -396,9 +396,9 @@ public class CharScript : MonoBehaviour
         menuCoffee.SetActive(false);
         m_coffeeItem.GetComponent<SpriteRenderer>().sortingLayerName = "Game";
         charState = State.EAT;
-        float eatRand = Random.Range(3f, 4f);
+        float drinkTime = Random.Range(3f, 4f);
 
-        yield return new WaitForSeconds(eatRand);
+        yield return new WaitForSeconds(drinkTime);
         m_coffeeItem.GetComponent<CoffeeScript>().EatFinish();
         GetComponent<SkeletonAnimation>().AnimationName = "1";
 
@@ -431,14 +431,12 @@ public class CharScript : MonoBehaviour
         if (gameObject.tag != "NoMoney")
         {
             moneyImage.SetActive(true);
-            GameObject moneyPref = GameManager.instance.moneyUI;
-            noteMoney = Instantiate(moneyPref, transform.position, Quaternion.identity);
+            noteMoney = Instantiate(GameManager.instance.moneyUI, transform.position, Quaternion.identity);
             noteMoney.GetComponent<MoveItems>().SetValue(moneyCount, true);
         }
         else
         {
-            GameObject heartPref = GameManager.instance.heartUI;
-            noteMoney = Instantiate(heartPref, transform.position, Quaternion.identity);
+            noteMoney = Instantiate(GameManager.instance.heartUI, transform.position, Quaternion.identity);
             noteMoney.GetComponent<MoveItems>().SetValue(heartCount, true);
         }
 
@@ -574,7 +572,6 @@ public class CharScript : MonoBehaviour
 
     void GenerateLevel()
     {
-        List<int> _randomItemList = new List<int>();
     }
 
     public void SetChair(GameObject chair)
