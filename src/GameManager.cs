@@ -264,8 +264,8 @@ public class GameManager : MonoBehaviour
         m_curMoney += money;
         m_curHeart += heart;
 
-        moneyProgressBar.fillAmount = (float)m_curMoney / (float)m_targetMoney;
-        heartProgressBar.fillAmount = (float)m_curHeart / (float)m_targetHeart;
+        moneyProgressBar.fillAmount = (float)m_curMoney / m_targetMoney;
+        heartProgressBar.fillAmount = (float)m_curHeart / m_targetHeart;
 
         if (moneyProgressBar.fillAmount >= 0.55f)
         {
