@@ -37,23 +37,23 @@ public class CoffeePanel : MonoBehaviour
 
     public void DisplayCoffee()
     {
-        if (PlayerPrefs.HasKey("COFFEE_ONE"))
+        if (PlayerPrefs.HasKey(LevelManager.COFFEE_ONE))
         {
             coffeeCups[0].SetActive(true);
         }
-        if (PlayerPrefs.HasKey("COFFEE_TWO"))
+        if (PlayerPrefs.HasKey(LevelManager.COFFEE_TWO))
         {
             coffeeCups[1].SetActive(true);
         }
-        if (PlayerPrefs.HasKey("COFFEE_THREE"))
+        if (PlayerPrefs.HasKey(LevelManager.COFFEE_THREE))
         {
             coffeeCups[2].SetActive(true);
         }
-        if (PlayerPrefs.HasKey("COFFEE_FOUR"))
+        if (PlayerPrefs.HasKey(LevelManager.COFFEE_FOUR))
         {
             coffeeCups[3].SetActive(true);
         }
-        if (PlayerPrefs.HasKey("COFFEE_FIVE"))
+        if (PlayerPrefs.HasKey(LevelManager.COFFEE_FIVE))
         {
             coffeeCups[4].SetActive(true);
         }
