@@ -51,8 +51,7 @@ public class RecycleScript : MonoBehaviour
                         Destroy(m_recycleItem);
                         GameManager.instance.ClearSelectItem();
 
-                        GameObject moneyUI = GameManager.instance.moneyUI;
-                        GameObject moneyEffect = Instantiate(moneyUI, transform.position, Quaternion.identity);
+                        GameObject moneyEffect = Instantiate(GameManager.instance.moneyUI, transform.position, Quaternion.identity);
                         moneyEffect.GetComponent<MoveItems>().SetValue(-25, false); // loss 25 coin
                         moneyEffect.transform.SetParent(GameObject.Find("MainCanvas").transform, false);
 
@@ -83,8 +82,7 @@ public class RecycleScript : MonoBehaviour
                     {
                         Destroy(m_recycleItem);
 
-                        GameObject moneyUI = GameManager.instance.moneyUI;
-                        GameObject moneyEffect = Instantiate(moneyUI, transform.position, Quaternion.identity);
+                        GameObject moneyEffect = Instantiate(GameManager.instance.moneyUI, transform.position, Quaternion.identity);
                         moneyEffect.GetComponent<MoveItems>().SetValue(-20, false); // loss 20 coin
                         moneyEffect.transform.SetParent(GameObject.Find("MainCanvas").transform, false);
 
