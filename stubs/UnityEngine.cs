@@ -254,7 +254,6 @@ namespace UnityEngine
     {
         public static float timeScale = 1;
         public static float deltaTime => Engine.Step * timeScale;
-        public static float fixedDeltaTime => Engine.Step;
     }
 
     public static class Random
