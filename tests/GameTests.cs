@@ -64,7 +64,8 @@ public class GameTests : PlayTest
         return guest;
     }
 
-    static string Paid(string reward = "MoneyReward") => GameObject.Find(reward + "(Clone)").GetComponent<MoveItems>().valueText.text;
+    /// <summary>What the latest reward of that kind shows.</summary>
+    static string Paid(string reward = "MoneyReward") => Engine.objects.Last(o => o.name == reward + "(Clone)").GetComponent<MoveItems>().valueText.text;
 
     static float Fill(string bar) => Get<Image>(bar).fillAmount;
 
@@ -232,7 +233,7 @@ public class GameTests : PlayTest
         Assert.False(Shown("CoffeeOnDesk"));
 
         Play("click CoffeeMenu", "click Cup1", "wait 4.1", "click CloseCoffee", "click CoffeeOnDesk", "drag 4,-2 Bin");
-        Assert.Equal("-20", Engine.objects.Last(o => o.name == "MoneyReward(Clone)").GetComponent<MoveItems>().valueText.text);
+        Assert.Equal("-20", Paid());
 
         PlayerPrefs.SetInt("CUR_LEVEL", 4);
         SceneManager.LoadScene("Game");
